@@ -24,7 +24,7 @@ public class GameBillingManager : MonoBehaviour
 	public static void init()
 	{
 		//each product we want to buy should be also added to store:
-        if (ListnersAdded) {
+        if (ListenersAdded) {
             return;
         }
         SA_Singleton<AndroidInAppPurchaseManager>.instance.addProduct(GOODS_01);
@@ -40,7 +40,7 @@ public class GameBillingManager : MonoBehaviour
 		SA_Singleton<AndroidInAppPurchaseManager>.instance.addEventListener ("on_billing_setup_finished",OnBillingConnected);
 	
 		SA_Singleton<AndroidInAppPurchaseManager>.instance.loadStore(BASE_64_KEY);
-        ListnersAdded = true;
+        ListenersAdded = true;
 	}
 
     //商品購入
@@ -144,7 +144,7 @@ public class GameBillingManager : MonoBehaviour
 		}
 	}
 
-	private static bool ListnersAdded = false;
+	private static bool ListenersAdded = false;
 
     //Consumeプロダクトのみ通る処理
 	private static void OnProductConsumed(CEvent e) {
@@ -170,18 +170,18 @@ public class GameBillingManager : MonoBehaviour
 		
         SA_Singleton<AndroidInAppPurchaseManager>.instance.removeEventListener ("on_billing_setup_finished", OnBillingConnected);
         if (result.isSuccess) {
-			SA_Singleton<AndroidInAppPurchaseManager>.instance.addEventListener("on_retrieve_produc_finished", OnRetrieveProductsFinised);
+			SA_Singleton<AndroidInAppPurchaseManager>.instance.addEventListener("on_retrieve_produc_finished", OnRetrieveProductsFinished);
 			SA_Singleton<AndroidInAppPurchaseManager>.instance.retrieveProducDetails ();
 		}
 		
 	}
 	
     //InitialLTではここでInventoryにアクセスがあった時の処理
-	private static void OnRetrieveProductsFinised(CEvent e)
+	private static void OnRetrieveProductsFinished(CEvent e)
     {
         BillingResult result = e.data as BillingResult;
 		
-        SA_Singleton<AndroidInAppPurchaseManager>.instance.removeEventListener ("on_retrieve_produc_finished", OnRetrieveProductsFinised);
+        SA_Singleton<AndroidInAppPurchaseManager>.instance.removeEventListener ("on_retrieve_produc_finished", OnRetrieveProductsFinished);
         if (result.isSuccess) {
 			UpdateStoreData();
             _isInited = true;
